@@ -70,11 +70,12 @@ namespace UnityEngine
 		{
 			foreach (BoxCollider box in Boxes().Where(box => (layerMask & (1 << box.gameObject.layer)) != 0))
 			{
+				Vector3 center = box.worldCenter;
 				float enter = float.NegativeInfinity;
 				float exit = float.PositiveInfinity;
 				for (int axis = 0; axis < 3; axis++)
 				{
-					float low = box.worldCenter[axis] - box.size[axis] / 2f - origin[axis];
+					float low = center[axis] - box.size[axis] / 2f - origin[axis];
 					float high = low + box.size[axis];
 					if (direction[axis] == 0f)
 					{
