@@ -748,12 +748,7 @@ public class MainGame : MonoBehaviour
 		if (gameMode == 1)
 		{
 			rbSpeed = 8f + playerLevel;
-			bool flag = false;
-			if (Physics.Raycast(cachedRbTransform.position, Vector3.forward, 3f, item))
-			{
-				flag = true;
-			}
-			if (flag == false)
+			if (Physics.Raycast(cachedRbTransform.position, Vector3.forward, 3f, item) == false)
 			{
 				rb.velocity = new Vector3(rb.velocity.x, rb.velocity.y, rbSpeed);
 				rbLastPos = new Vector3(cachedRbTransform.position.x, cachedRbTransform.position.y, posZ - 0.2f);
@@ -778,7 +773,7 @@ public class MainGame : MonoBehaviour
 		else
 		{
 			jumpEnable = false;
-			rb.angularVelocity = new Vector3(0f, 0f, 0f);
+			rb.angularVelocity = Vector3.zero;
 		}
 	}
 
@@ -793,7 +788,7 @@ public class MainGame : MonoBehaviour
 		if (Input.touchCount > 0)
 		{
 			Touch touch = Input.GetTouch(0);
-			touchDeltaPosition = Input.GetTouch(0).deltaPosition;
+			touchDeltaPosition = touch.deltaPosition;
 			iscrollx = touchDeltaPosition.x * 0.2f;
 			if (settingScrollSpeed == 1)
 			{
@@ -897,16 +892,14 @@ public class MainGame : MonoBehaviour
 	{
 		if (jumpEnable)
 		{
-			Quaternion quaternion = Quaternion.Euler(0f, 0f, 0f);
-			Cap1.localRotation = Quaternion.Slerp(Cap1.localRotation, quaternion, Time.deltaTime * 10f);
-			Cap2.localRotation = Quaternion.Slerp(Cap2.localRotation, quaternion, Time.deltaTime * 10f);
-			Cap3.localRotation = Quaternion.Slerp(Cap3.localRotation, quaternion, Time.deltaTime * 10f);
-			Cap4.localRotation = Quaternion.Slerp(Cap4.localRotation, quaternion, Time.deltaTime * 10f);
+			Cap1.localRotation = Quaternion.Slerp(Cap1.localRotation, Quaternion.identity, Time.deltaTime * 10f);
+			Cap2.localRotation = Quaternion.Slerp(Cap2.localRotation, Quaternion.identity, Time.deltaTime * 10f);
+			Cap3.localRotation = Quaternion.Slerp(Cap3.localRotation, Quaternion.identity, Time.deltaTime * 10f);
+			Cap4.localRotation = Quaternion.Slerp(Cap4.localRotation, Quaternion.identity, Time.deltaTime * 10f);
 			return;
 		}
-		Quaternion quaternion2 = Quaternion.Euler(0f, 0f, 0f);
 		// When airborne the body is turned toward identity so it lands upright.
-		rb.rotation = Quaternion.Slerp(base.transform.rotation, quaternion2, Time.deltaTime * 20f);
+		rb.rotation = Quaternion.Slerp(transform.rotation, Quaternion.identity, Time.deltaTime * 20f);
 		Quaternion quaternion3 = Quaternion.Euler(-90f, 0f, 0f);
 		Cap1.localRotation = Quaternion.Slerp(Cap1.localRotation, quaternion3, Time.deltaTime * 10f);
 		Cap2.localRotation = Quaternion.Slerp(Cap2.localRotation, quaternion3, Time.deltaTime * 10f);
@@ -943,8 +936,7 @@ public class MainGame : MonoBehaviour
 					// never two in a row because lastFloorDown forces a normal floor next.
 					if (lastFloorDown == false)
 					{
-						int num = RandomInt(5);
-						if (num < 4)
+						if (RandomInt(5) < 4)
 						{
 							ItemFloor();
 						}
@@ -1020,8 +1012,7 @@ public class MainGame : MonoBehaviour
 				{
 					if (lastFloorDown == false)
 					{
-						int num3 = RandomInt(5);
-						if (num3 < 4)
+						if (RandomInt(5) < 4)
 						{
 							ItemFloor();
 						}
@@ -1093,8 +1084,7 @@ public class MainGame : MonoBehaviour
 				{
 					if (lastFloorDown == false)
 					{
-						int num5 = RandomInt(5);
-						if (num5 < 4)
+						if (RandomInt(5) < 4)
 						{
 							ItemFloor();
 						}
@@ -1169,8 +1159,7 @@ public class MainGame : MonoBehaviour
 				{
 					if (lastFloorDown == false)
 					{
-						int num7 = RandomInt(5);
-						if (num7 < 4)
+						if (RandomInt(5) < 4)
 						{
 							ItemFloor();
 						}
