@@ -976,31 +976,20 @@ public class MainGame : MonoBehaviour
 					}
 				}
 				lastitemnumber = ritem;
-				int num2 = ritem;
-				if (num2 != 0)
+				switch (ritem)
 				{
-					if (num2 != 1)
-					{
-						if (num2 != 2)
-						{
-							if (num2 == 3)
-							{
-								ItemTube2();
-							}
-						}
-						else
-						{
-							ItemPipe();
-						}
-					}
-					else
-					{
+					case 0:
+						ItemBlock3();
+						break;
+					case 1:
 						ItemBlock4();
-					}
-				}
-				else
-				{
-					ItemBlock3();
+						break;
+					case 2:
+						ItemPipe();
+						break;
+					case 3:
+						ItemTube2();
+						break;
 				}
 			}
 		}
@@ -1047,32 +1036,23 @@ public class MainGame : MonoBehaviour
 					}
 				}
 				lastitemnumber = ritem;
-				int num4 = ritem;
-				if (num4 != 0)
+				switch (ritem)
 				{
-					if (num4 != 1)
-					{
-						switch (num4)
-						{
-							case 2:
-								ItemPipe();
-								break;
-							case 3:
-								ItemTube2();
-								break;
-							case 4:
-								ItemFanGate();
-								break;
-						}
-					}
-					else
-					{
+					case 0:
+						ItemBlock3();
+						break;
+					case 1:
 						ItemBlock4();
-					}
-				}
-				else
-				{
-					ItemBlock3();
+						break;
+					case 2:
+						ItemPipe();
+						break;
+					case 3:
+						ItemTube2();
+						break;
+					case 4:
+						ItemFanGate();
+						break;
 				}
 			}
 		}
@@ -1119,35 +1099,26 @@ public class MainGame : MonoBehaviour
 					}
 				}
 				lastitemnumber = ritem;
-				int num6 = ritem;
-				if (num6 != 0)
+				switch (ritem)
 				{
-					if (num6 != 1)
-					{
-						switch (num6)
-						{
-							case 2:
-								ItemPipe();
-								break;
-							case 3:
-								ItemTube2();
-								break;
-							case 4:
-								ItemFanGate();
-								break;
-							case 5:
-								ItemSteelBall();
-								break;
-						}
-					}
-					else
-					{
+					case 0:
+						ItemBlock3();
+						break;
+					case 1:
 						ItemBlock4();
-					}
-				}
-				else
-				{
-					ItemBlock3();
+						break;
+					case 2:
+						ItemPipe();
+						break;
+					case 3:
+						ItemTube2();
+						break;
+					case 4:
+						ItemFanGate();
+						break;
+					case 5:
+						ItemSteelBall();
+						break;
 				}
 			}
 		}
