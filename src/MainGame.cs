@@ -1373,63 +1373,63 @@ public class MainGame : MonoBehaviour
 	/// </summary>
 	private void ItemBridge(int level)
 	{
-		int num = RandomInt(2);
-		if (level != 3)
+		int side = RandomInt(2);
+		if (level == 3)
 		{
-			if (level == 2)
+			if (bridgeAB == false)
 			{
-				if (bridgeAB == false)
+				Bridge[0].position = new Vector3(0f, 0f, levelFloors);
+				Bridge[0].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
+				if (side == 1)
 				{
-					Bridge[2].position = new Vector3(0f, 0f, levelFloors);
-					Bridge[2].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
-					if (num == 1)
-					{
-						Bridge[2].localScale = new Vector3(1f, 1f, 1f);
-					}
-					else
-					{
-						Bridge[2].localScale = new Vector3(-1f, 1f, 1f);
-					}
+					Bridge[0].localScale = new Vector3(1f, 1f, 1f);
 				}
 				else
 				{
-					Bridge[3].position = new Vector3(0f, 0f, levelFloors);
-					Bridge[3].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
-					if (num == 1)
-					{
-						Bridge[3].localScale = new Vector3(1f, 1f, 1f);
-					}
-					else
-					{
-						Bridge[3].localScale = new Vector3(-1f, 1f, 1f);
-					}
+					Bridge[0].localScale = new Vector3(-1f, 1f, 1f);
+				}
+			}
+			else
+			{
+				Bridge[1].position = new Vector3(0f, 0f, levelFloors);
+				Bridge[1].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
+				if (side == 1)
+				{
+					Bridge[1].localScale = new Vector3(1f, 1f, 1f);
+				}
+				else
+				{
+					Bridge[1].localScale = new Vector3(-1f, 1f, 1f);
 				}
 			}
 		}
-		else if (bridgeAB == false)
+		else if (level == 2)
 		{
-			Bridge[0].position = new Vector3(0f, 0f, levelFloors);
-			Bridge[0].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
-			if (num == 1)
+			if (bridgeAB == false)
 			{
-				Bridge[0].localScale = new Vector3(1f, 1f, 1f);
+				Bridge[2].position = new Vector3(0f, 0f, levelFloors);
+				Bridge[2].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
+				if (side == 1)
+				{
+					Bridge[2].localScale = new Vector3(1f, 1f, 1f);
+				}
+				else
+				{
+					Bridge[2].localScale = new Vector3(-1f, 1f, 1f);
+				}
 			}
 			else
 			{
-				Bridge[0].localScale = new Vector3(-1f, 1f, 1f);
-			}
-		}
-		else
-		{
-			Bridge[1].position = new Vector3(0f, 0f, levelFloors);
-			Bridge[1].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
-			if (num == 1)
-			{
-				Bridge[1].localScale = new Vector3(1f, 1f, 1f);
-			}
-			else
-			{
-				Bridge[1].localScale = new Vector3(-1f, 1f, 1f);
+				Bridge[3].position = new Vector3(0f, 0f, levelFloors);
+				Bridge[3].localEulerAngles = new Vector3(0f, 0f, RandomFloat(360f));
+				if (side == 1)
+				{
+					Bridge[3].localScale = new Vector3(1f, 1f, 1f);
+				}
+				else
+				{
+					Bridge[3].localScale = new Vector3(-1f, 1f, 1f);
+				}
 			}
 		}
 		if (bridgeAB == false)
