@@ -508,22 +508,22 @@ public class MainGame : MonoBehaviour
 		}
 	}
 
-	public void UI_SaveSettingsMusic(int vm)
+	public void UI_SaveSettingsMusic(int music)
 	{
-		PlayerPrefs.SetInt("datSettingMusic", vm);
-		settingMusic = vm;
+		PlayerPrefs.SetInt("datSettingMusic", music);
+		settingMusic = music;
 		UI_SettingsUpdate();
 		StopAllSounds();
-		if (vm != 3)
+		if (music != 3)
 		{
 			PlayTheme();
 		}
 	}
 
-	public void UI_SaveSettingsControls(int vm)
+	public void UI_SaveSettingsControls(int controls)
 	{
-		PlayerPrefs.SetInt("datSettingScrollSpeed", vm);
-		settingScrollSpeed = vm;
+		PlayerPrefs.SetInt("datSettingScrollSpeed", controls);
+		settingScrollSpeed = controls;
 		UI_SettingsUpdate();
 	}
 
@@ -842,7 +842,7 @@ public class MainGame : MonoBehaviour
 	private void RBHeadControl()
 	{
 		rbHeadTransform.position = rbTransform.position;
-		float num = iscrollx * 0.05f;
+		float scrollTilt = iscrollx * 0.05f;
 		if (Time.time > headtime && rbHeadLookCam == false)
 		{
 			headRandomTime = UnityEngine.Random.Range(0.4f, 2f);
@@ -875,7 +875,7 @@ public class MainGame : MonoBehaviour
 		}
 		else
 		{
-			headTarget = Quaternion.Euler(Vector3.up + headrotation + new Vector3(0f, num * -14f, num * 14f));
+			headTarget = Quaternion.Euler(Vector3.up + headrotation + new Vector3(0f, scrollTilt * -14f, scrollTilt * 14f));
 			rbHeadTransform.rotation = Quaternion.Slerp(rbHeadTransform.rotation, headTarget, Time.deltaTime * headSmooth);
 		}
 		if (rbHeadTransform.rotation.y > 0.99f || rbHeadTransform.rotation.y < -0.99f)
@@ -900,11 +900,11 @@ public class MainGame : MonoBehaviour
 		}
 		// When airborne the body is turned toward identity so it lands upright.
 		rb.rotation = Quaternion.Slerp(transform.rotation, Quaternion.identity, Time.deltaTime * 20f);
-		Quaternion quaternion3 = Quaternion.Euler(-90f, 0f, 0f);
-		Cap1.localRotation = Quaternion.Slerp(Cap1.localRotation, quaternion3, Time.deltaTime * 10f);
-		Cap2.localRotation = Quaternion.Slerp(Cap2.localRotation, quaternion3, Time.deltaTime * 10f);
-		Cap3.localRotation = Quaternion.Slerp(Cap3.localRotation, quaternion3, Time.deltaTime * 10f);
-		Cap4.localRotation = Quaternion.Slerp(Cap4.localRotation, quaternion3, Time.deltaTime * 10f);
+		Quaternion capsFolded = Quaternion.Euler(-90f, 0f, 0f);
+		Cap1.localRotation = Quaternion.Slerp(Cap1.localRotation, capsFolded, Time.deltaTime * 10f);
+		Cap2.localRotation = Quaternion.Slerp(Cap2.localRotation, capsFolded, Time.deltaTime * 10f);
+		Cap3.localRotation = Quaternion.Slerp(Cap3.localRotation, capsFolded, Time.deltaTime * 10f);
+		Cap4.localRotation = Quaternion.Slerp(Cap4.localRotation, capsFolded, Time.deltaTime * 10f);
 	}
 
 	/// <summary>
@@ -1477,10 +1477,10 @@ public class MainGame : MonoBehaviour
 	/// </summary>
 	private int RandomInt(int maxCount)
 	{
-		float num = UnityEngine.Random.Range(0f, 1E+06f);
-		float num2 = Mathf.Floor(num / maxCount);
-		num -= num2 * maxCount;
-		return Mathf.RoundToInt(Mathf.Floor(num));
+		float draw = UnityEngine.Random.Range(0f, 1000000f);
+		float intPart = Mathf.Floor(draw / maxCount);
+		draw -= intPart * maxCount;
+		return Mathf.RoundToInt(Mathf.Floor(draw));
 	}
 
 	/// <summary>
@@ -1489,10 +1489,10 @@ public class MainGame : MonoBehaviour
 	/// </summary>
 	private float RandomFloat(float maxCount)
 	{
-		float num = UnityEngine.Random.Range(0f, 1E+06f);
-		float num2 = Mathf.Floor(num / maxCount);
-		num -= num2 * maxCount;
-		return num;
+		float draw = UnityEngine.Random.Range(0f, 1000000f);
+		float intPart = Mathf.Floor(draw / maxCount);
+		draw -= intPart * maxCount;
+		return draw;
 	}
 
 	/// <summary>
@@ -1558,12 +1558,12 @@ public class MainGame : MonoBehaviour
 		backLight.color = UnityEngine.Random.ColorHSV(0f, 1f, 0.4f, 0.6f, 0.9f, 1f);
 	}
 
-	private void ItemListReset(Transform[] other)
+	private void ItemListReset(Transform[] pool)
 	{
-		for (int i = 0; i < other.Length; i++)
+		for (int i = 0; i < pool.Length; i++)
 		{
-			other[i].localPosition = Vector3.zero;
-			other[i].localRotation = Quaternion.identity;
+			pool[i].localPosition = Vector3.zero;
+			pool[i].localRotation = Quaternion.identity;
 		}
 	}
 }
