@@ -306,7 +306,7 @@ public class MainGame : MonoBehaviour
 	{
 		if (gameMode == 1 && gameTime > 4f)
 		{
-			CameraFollowPlayer();
+			DrivePlayer();
 			RBHeadControl();
 			targetPosition = new Vector3(0f, -6f, posZ - 4f);
 			cachedMainCamera.position = Vector3.SmoothDamp(cachedMainCamera.position, targetPosition, ref camVelocity, 0.1f);
@@ -743,7 +743,7 @@ public class MainGame : MonoBehaviour
 	/// longer set and the body is eased back toward the last free position, 0.2 behind, instead of
 	/// pushing into it.
 	/// </summary>
-	private void CameraFollowPlayer()
+	private void DrivePlayer()
 	{
 		if (gameMode == 1)
 		{
